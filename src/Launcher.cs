@@ -45,7 +45,7 @@ namespace SoloWall.Desktop {
             // Browser order is the outer loop, so a preferred browser in any root beats the other
             // browser in an earlier root. Roots that resolve to an empty path, such as
             // ProgramFilesX86 on 32-bit Windows, are skipped.
-            foreach (string r in relative) foreach (string r2 in roots) if (!String.IsNullOrEmpty(r2)) { string p = Path.Combine(r2, r); if (File.Exists(p)) { return p; } }
+            foreach (string relativePath in relative) foreach (string root in roots) if (!String.IsNullOrEmpty(root)) { string path = Path.Combine(root, relativePath); if (File.Exists(path)) { return path; } }
             return null;
         }
 
