@@ -26,7 +26,7 @@ namespace SoloWall.Desktop {
                 }
 
                 // The handle is disposed at once; the launcher does not wait for the browser.
-                using(Process p = Process.Start(StartInfo(browser))) { }
+                using (Process.Start(StartInfo(browser))) { }
                 return 0;
             } catch (Exception e) {
                 // Only launch failures from a missing, blocked or unreadable executable become the
